@@ -1,5 +1,4 @@
 using System;
-using PMAdapterInterface.data;
 using PMAdapterInterface.environment;
 using PMAdapterInterface.portfolio;
 

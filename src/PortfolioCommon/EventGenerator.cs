@@ -1,5 +1,5 @@
 using PMAdapterInterface.environment;
-using IxteTo.ActiveObject;
+using TSSupport.ActiveObject;
 namespace PortfolioCommon {
 	/// <summary>
 	/// Forwards data to Changes subscribers, either on the caller's thread or queued on the given

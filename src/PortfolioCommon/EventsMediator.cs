@@ -30,6 +30,7 @@ namespace PortfolioCommon
                            EventsID.CalculationResultsChange, EventsID.StrategyChange, EventsID.StrategiesCollectionChange, 
                            EventsID.SignalsCollectionChange, EventsID.PMMSignalChanged, EventsID.ModeChanged);
             CreateCategory(ChangesCategory.CurrentSelectionChange, EventsID.CurrentSelectionChange);
+            CreateCategory(ChangesCategory.GridContentChange, EventsID.GridContentChange);
             CreateCategory(ChangesCategory.StrategiesCollectionChange, EventsID.StrategiesCollectionChange);
             CreateCategory(ChangesCategory.DataRangeTypeChanged, EventsID.DataRangeTypeChanged);
             CreateCategory(ChangesCategory.GridErroneousRows, EventsID.GridErroneousRows, EventsID.StartTest, EventsID.StopTest);

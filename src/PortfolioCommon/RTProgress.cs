@@ -19,7 +19,7 @@ namespace PortfolioCommon
 		/// Only the instrument column has a header image; every other column gets null, so callers
 		/// must handle a missing image.
 		/// </summary>
-		public static Image ImageForColumn(ePerformanceDataType _d)
+		public static Image ImageForColumn(this ePerformanceDataType _d)
 		{
 			switch (_d)
 			{
@@ -62,7 +62,7 @@ namespace PortfolioCommon
 		/// <summary>
 		/// Any type outside the enumeration throws rather than leaving a header blank.
 		/// </summary>
-		public static string ColCaption(ePerformanceDataType type)
+		public static string ColCaption(this ePerformanceDataType type)
 		{
 			switch (type)
 			{
@@ -570,7 +570,7 @@ namespace PortfolioCommon
 		/// <summary>
 		/// Only the two button columns have tooltips; the rest get an empty string.
 		/// </summary>
-		public static string ColToolTip(ePerformanceDataType t)
+		public static string ColToolTip(this ePerformanceDataType t)
 		{
 			switch (t)
 			{

@@ -7,7 +7,7 @@ namespace PMAdapterInterface.portfolio {
     /// IList and ICollection members do nothing, so changes go only through the public Add, Clear
     /// and Update.
     /// </summary>
-    public class Collection<T>:ICollection<T> where T:class, IDisposable {
+    public class Collection<T>:IList<T> where T:class, IDisposable {
         #region Events
         public event TItemsAddedDeleted<T> Added;
         public event TItemsChanged<T> Changed;

@@ -2,10 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using PMAdapterInterface.commands;
-using PMAdapterInterface.data;
 using PMAdapterInterface.environment;
-using PMAdapterInterface.utils;
-using ddControls;
 using System.Diagnostics;
 using PortfolioCommon.grid;
 

@@ -1,6 +1,6 @@
 using System.Linq;
 using PowerLanguage;
-using IxteTo.ActiveObject;
+using TSSupport.ActiveObject;
 namespace PMAdapterInterface.portfolio {
 
     public sealed class PortfolioATRTImpl:Collection<IPortfolioStrategyAT>,IPortfolioAT{

@@ -420,7 +420,7 @@ namespace PortfolioCommon.dialogs
 				                                          if (null == pair)
 					                                          return;
 
-				                                          CurrentStrategyContext.Instance.SetCurrent (pair.First.RawItem (pair.Second));
+				                                          PMAdapterInterface.CurrentStrategyContext.Instance.SetCurrent (pair.First.RawItem (pair.Second));
 			                                          };
 		}
 

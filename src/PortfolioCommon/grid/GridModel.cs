@@ -202,11 +202,11 @@ namespace PortfolioCommon.grid
 					string row = _grid.Symbols[i, j].AsScannerRow();
 					if (!string.IsNullOrEmpty(row))
 					{
-						to_bank += row + Environment.NewLine;
+						to_bank += row + System.Environment.NewLine;
 					}
 				}
 			}
-			to_bank += "\0" + Environment.NewLine;
+			to_bank += "\0" + System.Environment.NewLine;
 			byte[] array = Encoding.Unicode.GetBytes(to_bank);
 			MemoryStream ms = new MemoryStream(array);
 			data.SetData(ScannerDataFmt, ms);
