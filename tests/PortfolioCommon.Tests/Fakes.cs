@@ -106,6 +106,7 @@ namespace PortfolioCommon.Tests
             Instrument = instrument;
             Profile = "Profile";
             Account = "Account";
+            Status = "running";
             ELTraderID = index;
         }
 

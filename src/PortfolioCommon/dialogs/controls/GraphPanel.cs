@@ -8,7 +8,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using PortfolioCommon.Properties;
 using PMAdapterInterface.portfolio;
-using SoldeTro.Portfolio;
 using ZedGraph;
 
 #endregion
@@ -350,6 +349,20 @@ namespace PortfolioCommon.dialogs.controls
             zg1.Size = new Size(ClientRectangle.Width - 20, ClientRectangle.Height - 20);
         }
 
+        /// <summary>
+        /// Tool tip of the hovered point: curve label, the point's date and its value in the Y
+        /// axis format.
+        /// </summary>
+        private string MyPointValueHandler(ZedGraphControl sender, GraphPane pane, CurveItem curve, int iPt)
+        {
+            if (container.Empty || iPt < 0 || iPt >= container.TimeLine.Count || iPt >= curve.Points.Count)
+                return String.Empty;
+
+            var date = DateTime.FromOADate(container.TimeLine[iPt]);
+            var value = curve.Points[iPt].Y.ToString(pane.YAxis.Scale.Format).Trim();
+            return curve.Label.Text + @": " + date.ToString(@"G") + @", " + value;
+        }
+
         private void MyContextMenuBuilder(ZedGraphControl control, ContextMenuStrip menuStrip, Point mousePt, ZedGraphControl.ContextMenuObjectState objState)
         {
         }
@@ -358,7 +371,7 @@ namespace PortfolioCommon.dialogs.controls
         {
             if (container.Empty) return;
 
-            var format = Scale.Default.FormatYearYear;
+            var format = ZedGraph.Scale.Default.FormatYearYear;
             if (container.TimeLine.Count == 0)
             {
                 myPane.XAxis.Scale.FormatAuto = false;
@@ -378,25 +391,25 @@ namespace PortfolioCommon.dialogs.controls
                 // The span between the first and last visible timestamps selects the label format,
                 // from years down to fractions of a second.
                 var delta = Math.Abs(container.TimeLine[real_max] - container.TimeLine[real_min]);
-                if (delta > Scale.Default.RangeYearYear)
-                    format = Scale.Default.FormatYearYear;
-                else if (delta > Scale.Default.RangeYearMonth)
-                    format = Scale.Default.FormatYearMonth;
-                else if (delta > Scale.Default.RangeMonthMonth)
-                    format = Scale.Default.FormatMonthMonth;
-                else if (delta > Scale.Default.RangeDayDay)
+                if (delta > ZedGraph.Scale.Default.RangeYearYear)
+                    format = ZedGraph.Scale.Default.FormatYearYear;
+                else if (delta > ZedGraph.Scale.Default.RangeYearMonth)
+                    format = ZedGraph.Scale.Default.FormatYearMonth;
+                else if (delta > ZedGraph.Scale.Default.RangeMonthMonth)
+                    format = ZedGraph.Scale.Default.FormatMonthMonth;
+                else if (delta > ZedGraph.Scale.Default.RangeDayDay)
                     format = @"d";
-                else if (delta > Scale.Default.RangeDayHour)
+                else if (delta > ZedGraph.Scale.Default.RangeDayHour)
                     format = @"g";
-                else if (delta > Scale.Default.RangeHourHour)
+                else if (delta > ZedGraph.Scale.Default.RangeHourHour)
                     format = @"g";
-                else if (delta > Scale.Default.RangeHourMinute)
+                else if (delta > ZedGraph.Scale.Default.RangeHourMinute)
                     format = @"g";
-                else if (delta > Scale.Default.RangeMinuteMinute)
+                else if (delta > ZedGraph.Scale.Default.RangeMinuteMinute)
                     format = @"G";
-                else if (delta > Scale.Default.RangeMinuteSecond)
+                else if (delta > ZedGraph.Scale.Default.RangeMinuteSecond)
                     format = @"G";
-                else if (delta > Scale.Default.RangeSecondSecond)
+                else if (delta > ZedGraph.Scale.Default.RangeSecondSecond)
                     format = @"HH:mm:ss.f";
                 else
                     format = @"HH:mm:ss.ffffzzz";

@@ -96,10 +96,10 @@ namespace PortfolioCommon.dialogs.controls
 		                                                           Attribute[] attributes)
 		{
 			return TypeDescriptor.GetProperties(typeof (LineProperties), attributes).
-				Sort(new[] {Resources.LinePropertiesConverter_GetProperties_Visible,
-					Resources.LinePropertiesConverter_GetProperties_Color,
-					Resources.LinePropertiesConverter_GetProperties_Style,
-					Resources.LinePropertiesConverter_GetProperties_Width});
+				Sort(new[] {"Visible",
+					"Color",
+					"Style",
+					"Width"});
 		}
 
 		public override bool GetPropertiesSupported(ITypeDescriptorContext context)
@@ -120,10 +120,10 @@ namespace PortfolioCommon.dialogs.controls
 			}
 
 			
-			object visible = propertyValues[Resources.LinePropertiesConverter_GetProperties_Visible];
-			object color = propertyValues[Resources.LinePropertiesConverter_GetProperties_Color];
-			object style = propertyValues[Resources.LinePropertiesConverter_GetProperties_Style];
-			object width = propertyValues[Resources.LinePropertiesConverter_GetProperties_Width];
+			object visible = propertyValues["Visible"];
+			object color = propertyValues["Color"];
+			object style = propertyValues["Style"];
+			object width = propertyValues["Width"];
 
 			return new LineProperties((System.Drawing.Color) color, (bool) visible, (LineProperties.LineStyle) style, (int) width);
 		}
