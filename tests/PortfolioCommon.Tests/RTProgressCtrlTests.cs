@@ -126,6 +126,37 @@ namespace PortfolioCommon.Tests
             }
         }
 
+        [Fact]
+        public void GridSettingsChangeTheGridOnApplyRevertAndAreSavedForTheNextStart()
+        {
+            var settings = GlobalSettings.Instance;
+            var grid = settings.RTPerfomance_Grid;
+            int size = grid.FontSizeData, saved = grid["LongPosition"].Background;
+            try
+            {
+                using (var ctrl = new RTProgressCtrl(Mode.RT, m_pm))
+                {
+                    grid.FontSizeData = size + 5;
+                    settings.Apply();
+                    Assert.Equal(size + 5, ((GridControls)GridOf(ctrl)).FontData.SizeInPoints);
+                }
+                grid["LongPosition"].Background = Color.Gold.ToArgb();
+                settings.Revert(true);
+                Assert.Equal(new[] { size, saved }, new[] { grid.FontSizeData, grid["LongPosition"].Background });
+
+                grid["LongPosition"].Background = Color.Gold.ToArgb();
+                settings.ApplyAndSave();
+                var next = new SimplesNet.GridUISettings.GridSettingsRegistry(GlobalSettings.RegistryPath, "RTPerfomance", "Arial", 8, false, "Arial", 8, false);
+                next.AddColumnSettings("LongPosition", Color.Blue, Color.Black);
+                Assert.Equal(Color.Gold.ToArgb(), next["LongPosition"].Background);
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\" + GlobalSettings.RegistryPath, false);
+                grid.InitToDefault(false, true);
+            }
+        }
+
         Run[] AddStrategy(string name, params string[] instruments)
         {
             return m_pm.AddStrategy(name, instruments).ToArray();

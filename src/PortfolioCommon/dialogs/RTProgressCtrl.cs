@@ -390,7 +390,7 @@ namespace PortfolioCommon.dialogs
 			InitCtxMenu ();
 			FillCtxMenu ();
 
-			GridSettings.PropertyChanged += (s, a) => UpdateGridUI ();
+			GridSettings.PropertyChanged += OnGridSettingsChanged;
 
 			// The portfolio fields must be set before InitControlPage, which reads m_portfolio_at
 			// to decide whether to add strategies.
@@ -759,8 +759,15 @@ namespace PortfolioCommon.dialogs
 		/// Освободить все используемые ресурсы.
 		/// </summary>
 		/// <param name="disposing">истинно, если управляемый ресурс должен быть удален; иначе ложно.</param>
+		private void OnGridSettingsChanged (object sender, PropertyChangedEventArgs e)
+		{
+			UpdateGridUI ();
+		}
+
 		protected override void Dispose (bool disposing)
 		{
+			// The settings outlive the control: a disposed control must not be asked to update.
+			GridSettings.PropertyChanged -= OnGridSettingsChanged;
 			if (disposing && (components != null))
 			{
 				components.Dispose ();
