@@ -208,24 +208,13 @@ namespace SourceGrid
 		}
 
 		/// <summary>
-		/// New columns are DefaultWidth wide; cells of dropped columns leave the rows.
+		/// Adds columns, DefaultWidth wide, up to count.
 		/// </summary>
 		public void SetCount(int count)
 		{
 			while (m_widths.Count < count)
 			{
 				m_widths.Add(DefaultWidth);
-			}
-			if (m_widths.Count > count)
-			{
-				m_widths.RemoveRange(count, m_widths.Count - count);
-			}
-			foreach (RowInfo row in m_grid.Rows)
-			{
-				if (row.m_cells.Count > count)
-				{
-					row.m_cells.RemoveRange(count, row.m_cells.Count - count);
-				}
 			}
 			m_grid.Invalidate();
 		}

@@ -12,11 +12,11 @@ namespace ZedGraph
 {
     public class GraphPane
     {
+        /// <summary>The title and its settings are kept as set; the title is not drawn here.</summary>
         public Label Title { get; } = new Label("", 16, true);
-        /// <summary>Space under the title, as a share of the title's height.</summary>
         public float TitleGap { get; set; } = 0.5f;
-        public AlignH TitleAlignH { get; set; } = AlignH.Center;
-        public AlignV TitleAlignV { get; set; } = AlignV.Center;
+        public AlignH TitleAlignH { get; set; }
+        public AlignV TitleAlignV { get; set; }
         /// <summary>Fonts (and pen widths, with IsPenWidthScaled) grow and shrink with the pane.</summary>
         public bool IsFontsScaled { get; set; } = true;
         public bool IsPenWidthScaled { get; set; }
@@ -63,28 +63,25 @@ namespace ZedGraph
             m_scale = IsFontsScaled ? Math.Max(0.75f, Math.Min(1.25f, Math.Min(rect.Width, rect.Height) / 400f)) : 1f;
             foreach (var font in m_fonts)
                 font?.Dispose();
-            m_fonts = new[] { Title.FontSpec, Legend.FontSpec, XAxis.Scale.FontSpec, YAxis.Scale.FontSpec, XAxis.Title.FontSpec, YAxis.Title.FontSpec }
+            m_fonts = new[] { Legend.FontSpec, XAxis.Scale.FontSpec, YAxis.Scale.FontSpec, XAxis.Title.FontSpec, YAxis.Title.FontSpec }
                 .Select(f => f.MakeFont(m_scale)).ToArray();
             var inner = RectangleF.Inflate(rect, -6 * m_scale, -6 * m_scale);
-            float titleHeight = Title.IsShown ? g.MeasureString(Title.Text, m_fonts[0]).Height : 0;
-            m_titleRect = new RectangleF(inner.X, inner.Y, inner.Width, titleHeight);
-            inner = RectangleF.FromLTRB(inner.Left, inner.Top + titleHeight * (1 + TitleGap), inner.Right, inner.Bottom);
             LayoutLegend(g, ref inner);
 
-            float tic = 5 * m_scale, xLabel = m_fonts[2].GetHeight(g), yLabel = m_fonts[3].GetHeight(g);
+            float tic = 5 * m_scale, xLabel = m_fonts[1].GetHeight(g), yLabel = m_fonts[2].GetHeight(g);
             float top = inner.Top + yLabel / 2;
-            float bottom = inner.Bottom - (XAxis.IsVisible ? tic + xLabel + 2 + (XAxis.Title.IsShown ? m_fonts[4].GetHeight(g) : 0) : 0);
+            float bottom = inner.Bottom - (XAxis.IsVisible ? tic + xLabel + 2 + (XAxis.Title.IsShown ? m_fonts[3].GetHeight(g) : 0) : 0);
             YAxis.Scale.SetPixels(bottom, top);
             m_yTics = YAxis.Scale.Tics(yLabel * 2, null);
-            m_yLabelWidth = m_yTics.Select(t => g.MeasureString(t.Value, m_fonts[3]).Width).DefaultIfEmpty(0).Max();
-            float left = YAxis.IsVisible ? tic + m_yLabelWidth + 2 + (YAxis.Title.IsShown ? m_fonts[5].GetHeight(g) + 2 : 0) : 0;
+            m_yLabelWidth = m_yTics.Select(t => g.MeasureString(t.Value, m_fonts[2]).Width).DefaultIfEmpty(0).Max();
+            float left = YAxis.IsVisible ? tic + m_yLabelWidth + 2 + (YAxis.Title.IsShown ? m_fonts[4].GetHeight(g) + 2 : 0) : 0;
             ChartRect = RectangleF.FromLTRB(inner.Left + left, top, inner.Right - 12 * m_scale, Math.Max(top + 1, bottom));
             XAxis.Scale.SetPixels(ChartRect.Left, ChartRect.Right);
 
             // The X labels are dated from the longest curve.
             var dates = CurveList.m_items.Select(c => c.Points).OrderByDescending(p => p.Count).FirstOrDefault();
             string sample = XAxis.Scale.IsOrdinal && dates != null && dates.Count > 0 ? XAxis.Scale.DateLabel(dates[0].X) : XAxis.Scale.Max.ToString("F2");
-            m_xTics = XAxis.Scale.Tics(g.MeasureString(sample, m_fonts[2]).Width + 16 * m_scale, dates);
+            m_xTics = XAxis.Scale.Tics(g.MeasureString(sample, m_fonts[1]).Width + 16 * m_scale, dates);
         }
 
         /// <summary>Lays the visible curves' entries out in rows, each entry a line sample and the label.</summary>
@@ -92,27 +89,24 @@ namespace ZedGraph
         {
             m_legendItems.Clear();
             var rowWidths = new List<float>();
-            float lineHeight = m_fonts[1].GetHeight(g) + 2;
+            float lineHeight = m_fonts[0].GetHeight(g) + 2;
             foreach (var curve in CurveList.m_items.Where(c => c.IsVisible && !string.IsNullOrEmpty(c.Label.Text)))
             {
-                float width = 40 * m_scale + g.MeasureString(curve.Label.Text, m_fonts[1]).Width;
+                float width = 40 * m_scale + g.MeasureString(curve.Label.Text, m_fonts[0]).Width;
                 if (rowWidths.Count == 0 || rowWidths[rowWidths.Count - 1] + width > inner.Width)
                     rowWidths.Add(0);
                 m_legendItems.Add(Tuple.Create(curve, new PointF(rowWidths[rowWidths.Count - 1], (rowWidths.Count - 1) * lineHeight)));
                 rowWidths[rowWidths.Count - 1] += width;
             }
-            bool atTop = Legend.Position == LegendPos.Top || Legend.Position == LegendPos.TopCenter;
-            bool centred = Legend.Position == LegendPos.TopCenter || Legend.Position == LegendPos.BottomCenter;
             for (int i = 0; i < m_legendItems.Count; ++i)
             {
                 var at = m_legendItems[i].Item2;
-                float shift = centred ? (inner.Width - rowWidths[(int)Math.Round(at.Y / lineHeight)]) / 2 : 0;
+                float shift = (inner.Width - rowWidths[(int)Math.Round(at.Y / lineHeight)]) / 2;
                 m_legendItems[i] = Tuple.Create(m_legendItems[i].Item1, new PointF(at.X + shift, at.Y + lineHeight / 2 + 2));
             }
             float height = rowWidths.Count == 0 ? 0 : rowWidths.Count * lineHeight + 4;
-            m_legendRect = new RectangleF(inner.X, atTop ? inner.Y : inner.Bottom - height, inner.Width, height);
-            inner = atTop ? RectangleF.FromLTRB(inner.Left, inner.Top + height + 4, inner.Right, inner.Bottom)
-                : RectangleF.FromLTRB(inner.Left, inner.Top, inner.Right, inner.Bottom - height - 4);
+            m_legendRect = new RectangleF(inner.X, inner.Bottom - height, inner.Width, height);
+            inner = RectangleF.FromLTRB(inner.Left, inner.Top, inner.Right, inner.Bottom - height - 4);
         }
 
         internal void Draw(Graphics g, RectangleF rect, bool isAntiAlias)
@@ -141,27 +135,21 @@ namespace ZedGraph
                 {
                     float x = XAxis.Scale.Transform(t.Key);
                     g.DrawLine(Pens.Black, x, chart.Bottom, x, chart.Bottom + tic);
-                    if (XAxis.MajorTic.IsOpposite)
-                        g.DrawLine(Pens.Black, x, chart.Top, x, chart.Top + tic);
-                    DrawText(g, t.Value, m_fonts[2], XAxis.Scale.FontSpec, new PointF(x, chart.Bottom + tic), format);
+                    DrawText(g, t.Value, m_fonts[1], XAxis.Scale.FontSpec, new PointF(x, chart.Bottom + tic), format);
                 }
                 if (XAxis.IsVisible && XAxis.Title.IsShown)
-                    DrawText(g, XAxis.TitleText(), m_fonts[4], XAxis.Title.FontSpec,
-                        new PointF(chart.Left + chart.Width / 2, chart.Bottom + tic + m_fonts[2].GetHeight(g) + 2), format);
+                    DrawText(g, XAxis.Title.Text, m_fonts[3], XAxis.Title.FontSpec,
+                        new PointF(chart.Left + chart.Width / 2, chart.Bottom + tic + m_fonts[1].GetHeight(g) + 2), format);
 
-                // Y labels sit right-aligned at the tics (Inside), left-aligned at the far edge (Outside) or centred.
-                var align = YAxis.Scale.Align;
-                format.Alignment = align == AlignP.Inside ? StringAlignment.Far : align == AlignP.Outside ? StringAlignment.Near : StringAlignment.Center;
+                // Y labels sit right-aligned at the tics (Inside).
+                format.Alignment = StringAlignment.Far;
                 format.LineAlignment = StringAlignment.Center;
                 float labelRight = chart.Left - tic - 1;
-                float labelX = labelRight - (align == AlignP.Inside ? 0 : align == AlignP.Outside ? m_yLabelWidth : m_yLabelWidth / 2);
                 foreach (var t in YAxis.IsVisible ? m_yTics : m_noTics)
                 {
                     float y = YAxis.Scale.Transform(t.Key);
                     g.DrawLine(Pens.Black, chart.Left - tic, y, chart.Left, y);
-                    if (YAxis.MajorTic.IsOpposite)
-                        g.DrawLine(Pens.Black, chart.Right - tic, y, chart.Right, y);
-                    DrawText(g, t.Value, m_fonts[3], YAxis.Scale.FontSpec, new PointF(labelX, y), format);
+                    DrawText(g, t.Value, m_fonts[2], YAxis.Scale.FontSpec, new PointF(labelRight, y), format);
                 }
                 if (YAxis.IsVisible && YAxis.Title.IsShown)
                 {
@@ -171,11 +159,10 @@ namespace ZedGraph
                     g.RotateTransform(-90);
                     format.Alignment = StringAlignment.Center;
                     format.LineAlignment = StringAlignment.Far;
-                    DrawText(g, YAxis.TitleText(), m_fonts[5], YAxis.Title.FontSpec, PointF.Empty, format);
+                    DrawText(g, YAxis.Title.Text, m_fonts[4], YAxis.Title.FontSpec, PointF.Empty, format);
                     g.Restore(state);
                 }
             }
-            DrawTitle(g);
             DrawLegend(g);
         }
 
@@ -192,34 +179,12 @@ namespace ZedGraph
                         else
                             g.DrawLine(pen, chart.Left, p, chart.Right, p);
                     }
-            if (!isX && axis.IsVisible && axis.MajorGrid.IsZeroLine && axis.Scale.Min < 0 && axis.Scale.Max > 0)
-                g.DrawLine(Pens.Black, chart.Left, axis.Scale.Transform(0), chart.Right, axis.Scale.Transform(0));
         }
 
         private static void DrawText(Graphics g, string text, Font font, FontSpec spec, PointF at, StringFormat format)
         {
             using (var brush = new SolidBrush(spec.FontColor))
                 g.DrawString(text, font, brush, at, format);
-        }
-
-        private void DrawTitle(Graphics g)
-        {
-            if (m_titleRect.Height == 0)
-                return;
-            var spec = Title.FontSpec;
-            var size = g.MeasureString(Title.Text, m_fonts[0]);
-            var r = m_titleRect;
-            var box = new RectangleF(
-                TitleAlignH == AlignH.Left ? r.Left : TitleAlignH == AlignH.Right ? r.Right - size.Width : r.Left + (r.Width - size.Width) / 2,
-                TitleAlignV == AlignV.Top ? r.Top : TitleAlignV == AlignV.Bottom ? r.Bottom - size.Height : r.Top + (r.Height - size.Height) / 2,
-                size.Width, size.Height);
-            using (var brush = spec.Fill?.MakeBrush())
-                if (brush != null)
-                    g.FillRectangle(brush, box);
-            if (spec.Border.IsVisible)
-                g.DrawRectangle(Pens.Black, box.X, box.Y, box.Width, box.Height);
-            using (var format = new StringFormat { Alignment = spec.StringAlignment })
-                DrawText(g, Title.Text, m_fonts[0], spec, box.Location, format);
         }
 
         private void DrawLegend(Graphics g)
@@ -235,15 +200,14 @@ namespace ZedGraph
                     var line = ((LineItem)item.Item1).Line;
                     using (var pen = new Pen(item.Item1.Color, Math.Max(1f, line.Width)) { DashStyle = line.Style == DashStyle.Custom ? DashStyle.Solid : line.Style })
                         g.DrawLine(pen, x, y, x + 22 * m_scale, y);
-                    DrawText(g, item.Item1.Label.Text, m_fonts[1], Legend.FontSpec, new PointF(x + 26 * m_scale, y), format);
+                    DrawText(g, item.Item1.Label.Text, m_fonts[0], Legend.FontSpec, new PointF(x + 26 * m_scale, y), format);
                 }
         }
 
         private float m_scale = 1f;
         private float m_yLabelWidth;
-        /// <summary>Title, legend, X scale, Y scale, X title and Y title fonts of the last layout.</summary>
+        /// <summary>Legend, X scale, Y scale, X title and Y title fonts of the last layout.</summary>
         private Font[] m_fonts = new Font[0];
-        private RectangleF m_titleRect;
         private RectangleF m_legendRect;
         private List<KeyValuePair<double, string>> m_xTics = new List<KeyValuePair<double, string>>();
         private List<KeyValuePair<double, string>> m_yTics = new List<KeyValuePair<double, string>>();

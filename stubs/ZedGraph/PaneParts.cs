@@ -11,14 +11,15 @@ namespace ZedGraph
 {
     public enum AxisType { Linear, DateAsOrdinal }
 
-    public enum AlignH { Left, Center, Right }
+    public enum AlignH { Left }
 
-    public enum AlignV { Top, Center, Bottom }
+    public enum AlignV { Center }
 
-    /// <summary>Where scale labels sit in their column: next to the axis, centred, or at the outer edge.</summary>
-    public enum AlignP { Inside, Center, Outside }
+    /// <summary>Scale labels sit next to the axis.</summary>
+    public enum AlignP { Inside }
 
-    public enum LegendPos { Top, TopCenter, Bottom, BottomCenter }
+    /// <summary>The legend sits below the chart, centred.</summary>
+    public enum LegendPos { BottomCenter }
 
     /// <summary>Curves are drawn as lines only.</summary>
     public enum SymbolType { None }
@@ -78,7 +79,7 @@ namespace ZedGraph
         {
         }
 
-        /// <summary>False appends the scale's magnitude, e.g. " (10^3)", to the title.</summary>
+        /// <summary>Kept as set: labels are never scaled by a magnitude here.</summary>
         public bool IsOmitMag { get; set; }
     }
 
@@ -89,7 +90,7 @@ namespace ZedGraph
         public DashStyle DashStyle { get; set; } = DashStyle.Solid;
         public float DashOn { get; set; } = 1;
         public float DashOff { get; set; } = 5;
-        /// <summary>A solid line at value 0 when 0 is in range (used on the Y axis).</summary>
+        /// <summary>Kept as set; no zero line is drawn.</summary>
         public bool IsZeroLine { get; set; }
 
         internal Pen MakePen()
@@ -105,14 +106,14 @@ namespace ZedGraph
 
     public class Tic
     {
-        /// <summary>Repeat the tics on the opposite side of the chart.</summary>
-        public bool IsOpposite { get; set; } = true;
+        /// <summary>Kept as set; tics are drawn on the axis side only.</summary>
+        public bool IsOpposite { get; set; }
     }
 
     public class Legend
     {
         public Border Border { get; } = new Border();
-        public LegendPos Position { get; set; } = LegendPos.Top;
+        public LegendPos Position { get; set; }
         internal FontSpec FontSpec { get; } = new FontSpec(10, false);
     }
 
@@ -199,6 +200,7 @@ namespace ZedGraph
         public float Width { get; set; } = 1;
         public DashStyle Style { get; set; } = DashStyle.Solid;
         public bool IsAntiAlias { get; set; }
+        /// <summary>Kept as set; lines are drawn straight.</summary>
         public bool IsSmooth { get; set; }
         /// <summary>Points are always skipped outside the visible X range here; kept as set.</summary>
         public bool IsOptimizedDraw { get; set; }
@@ -233,9 +235,7 @@ namespace ZedGraph
                         continue;
                     }
                     // A missing value, or the end, closes the run of connected points.
-                    if (run.Count > 1 && Line.IsSmooth)
-                        g.DrawCurve(pen, run.ToArray(), 0.5f);
-                    else if (run.Count > 1)
+                    if (run.Count > 1)
                         g.DrawLines(pen, run.ToArray());
                     run.Clear();
                 }

@@ -28,15 +28,6 @@ namespace ZedGraph
         public Tic MinorTic { get; } = new Tic();
         public bool IsVisible { get; set; }
         public Scale Scale { get; }
-
-        /// <summary>Title text with the magnitude, e.g. " (10^3)", unless IsOmitMag.</summary>
-        internal string TitleText()
-        {
-            int mag = Scale.LabelMag;
-            if (Title.IsOmitMag || mag == 0)
-                return Title.Text;
-            return Title.Text + (Scale.IsUseTenPower ? " (10^" + mag + ")" : " (x" + Math.Pow(10, mag) + ")");
-        }
     }
 
     public class Scale
@@ -80,11 +71,11 @@ namespace ZedGraph
         /// <summary>Numeric or date format of the labels, used when FormatAuto is false.</summary>
         public string Format { get; set; } = "g";
         public bool FormatAuto { get; set; } = true;
-        /// <summary>Labels show value / 10^Mag unless MagAuto.</summary>
+        /// <summary>Mag, MagAuto and IsUseTenPower are kept as set: labels show the values as they are.</summary>
         public int Mag { get; set; }
         public bool MagAuto { get; set; } = true;
         public bool IsUseTenPower { get; set; }
-        public AlignP Align { get; set; } = AlignP.Center;
+        public AlignP Align { get; set; }
         public FontSpec FontSpec { get; } = new FontSpec(10, false);
 
         internal bool IsOrdinal => m_axis.Type == AxisType.DateAsOrdinal;
@@ -190,9 +181,6 @@ namespace ZedGraph
                 : atMax ? ZoomState.LimitType.Max : ZoomState.LimitType.Within;
         }
 
-        /// <summary>The magnitude labels are divided by: Mag, unless MagAuto (then none).</summary>
-        internal int LabelMag => MagAuto || IsOrdinal ? 0 : Mag;
-
         /// <summary>
         /// Major tic values with their labels, at most one per labelGap pixels. Ordinal tics fall on
         /// the whole positions of existing points.
@@ -207,12 +195,11 @@ namespace ZedGraph
             double step = NiceStep(span / Math.Max(1, pixels / labelGap));
             if (IsOrdinal)
                 step = Math.Max(1, Math.Ceiling(step));
-            double mag = Math.Pow(10, LabelMag);
-            string format = FormatAuto ? "F" + Math.Max(0, (int)Math.Ceiling(-Math.Log10(step / mag))) : Format;
+            string format = FormatAuto ? "F" + Math.Max(0, (int)Math.Ceiling(-Math.Log10(step))) : Format;
             for (double v = Math.Ceiling(Min / step) * step; v <= Max + step * 1e-9 && tics.Count < 500; v += step)
             {
                 if (!IsOrdinal)
-                    tics.Add(new KeyValuePair<double, string>(v, (v / mag).ToString(format).Trim()));
+                    tics.Add(new KeyValuePair<double, string>(v, v.ToString(format).Trim()));
                 else if (dates != null && v >= 1 && v <= dates.Count)
                     tics.Add(new KeyValuePair<double, string>(v, DateLabel(dates[(int)v - 1].X)));
             }
