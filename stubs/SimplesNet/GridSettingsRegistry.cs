@@ -68,7 +68,8 @@ namespace SimplesNet.GridUISettings
         public void AddColumnSettings(string _column, Color _background, Color _foreground)
         {
             m_columns[_column] = new ColumnSettings { Background = _background.ToArgb(), Foreground = _foreground.ToArgb() };
-            Capture(m_defaults);
+            m_defaults[_column + ".Background"] = _background.ToArgb();
+            m_defaults[_column + ".Foreground"] = _foreground.ToArgb();
             Load();
             Capture(m_saved);
         }

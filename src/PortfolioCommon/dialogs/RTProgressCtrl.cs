@@ -755,15 +755,15 @@ namespace PortfolioCommon.dialogs
 		private IContainer components;
 		private GridControls GridControl;
 
-		/// <summary> 
-		/// Освободить все используемые ресурсы.
-		/// </summary>
-		/// <param name="disposing">истинно, если управляемый ресурс должен быть удален; иначе ложно.</param>
 		private void OnGridSettingsChanged (object sender, PropertyChangedEventArgs e)
 		{
 			UpdateGridUI ();
 		}
 
+		/// <summary> 
+		/// Освободить все используемые ресурсы.
+		/// </summary>
+		/// <param name="disposing">истинно, если управляемый ресурс должен быть удален; иначе ложно.</param>
 		protected override void Dispose (bool disposing)
 		{
 			// The settings outlive the control: a disposed control must not be asked to update.
