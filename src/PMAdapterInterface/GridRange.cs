@@ -186,14 +186,13 @@ namespace PMAdapterInterface
 
 		/// <summary>
 		/// Packs the row into the high half and the column into the low half. Example: row 2,
-		/// column 5 gives 0x0000000200000005. A negative column would carry into the row bits when
-		/// added.
+		/// column 5 gives 0x0000000200000005; the end marker -1 gives 0xFFFFFFFF in its half.
 		/// </summary>
 		public ulong ToUInt64()
 		{
 			ulong res = (ulong)row;
 			res <<= 32;
-			res += (ulong)column;
+			res += ColumnU;
 			return res;
 		}
 
@@ -356,14 +355,21 @@ namespace PMAdapterInterface
 		}
 
 		/// <summary>
-		/// Yields only 0 or 1, never -1, so this is an equality check and not a real ordering.
+		/// Ordered by strategy, then by the range's first corner, then by its last one, as GridRC's
+		/// operator &lt; orders them.
 		/// </summary>
 		public int CompareTo(GridRangeOwned other)
 		{
 			if (this == other)
 				return 0;
+			if (ReferenceEquals(other, null))
+				return 1;
+			if (StrategyID != other.StrategyID)
+				return StrategyID < other.StrategyID ? -1 : 1;
+			if (range.From != other.range.From)
+				return range.From < other.range.From ? -1 : 1;
 
-			return 1;
+			return range.To < other.range.To ? -1 : 1;
 		}
 
 		public int CompareTo(object obj)

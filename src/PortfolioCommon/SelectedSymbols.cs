@@ -150,14 +150,14 @@ namespace PortfolioCommon
         }
         /// <summary>
         /// Range bounds are inclusive, so 1 plus the end is the exclusive loop limit; e.g. rows 2
-        /// to 3 give 2 rows.
+        /// to 3 give 2 rows. An end marker runs to the grid's last row or column.
         /// </summary>
         private void extract_range(int strategyID, ISymbolsGrid _grid, GridRange _range)
         {
             int _begin_row = _range.From.Row
                 , _begin_col = _range.From.Column
-                , _row_end = _range.To.Row + 1
-                , _col_end = _range.To.Column + 1
+                , _row_end = _range.To.RowIsEnd ? _grid.RowCount : _range.To.Row + 1
+                , _col_end = _range.To.ColumnIsEnd ? _grid.ColumnCount : _range.To.Column + 1
                 ;
             for (int _row_ = _begin_row; _row_ < _row_end; _row_++)
             {

@@ -44,6 +44,11 @@ namespace PortfolioCommon.Tests
 
                 Assert.True(item.CheckState);
                 Assert.Equal(new object[] { item }, senders);
+
+                // The list opened again and the same entry picked: it unchecks.
+                combo.DroppedDown = true;
+                combo.SelectedIndex = 0;
+                Assert.False(item.CheckState);
             }
         }
 

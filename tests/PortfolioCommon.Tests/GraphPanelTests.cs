@@ -111,6 +111,36 @@ namespace PortfolioCommon.Tests
             }
         }
 
+        [Fact]
+        public void ManyBarsShowTheLast500Positions()
+        {
+            var pm = Manager(10000, Enumerable.Range(0, 600).Select(i => new[] { 10.0 * i, 0, 0 }).ToArray());
+            using (var form = new Form { Width = 600, Height = 400 })
+            {
+                var panel = new GraphPanel { Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                form.Show();
+                panel.StartRT(pm, new PerformanceLines(), "$");
+                var x = Pane(panel).XAxis.Scale;
+
+                Assert.Equal(new[] { x.MaxLimit - 500, x.MaxLimit }, new[] { x.Min, x.Max });
+                panel.StopRT();
+            }
+        }
+
+        [Fact]
+        public void ContainerStartedBeforeAnyBarTakesTheFirstBarsLater()
+        {
+            var pm = Manager(1000);
+            var container = new LinesContainer();
+            container.Initialize(pm, new PerformanceLines());
+            Assert.Equal(0, container.MinTime);
+
+            pm.Raw.Add(T0, 10, 0, 0);
+            Assert.True(container.UpdateLines());
+            Assert.Equal(T0.ToOADate(), container.MaxTime);
+        }
+
         static LinesContainer Container(FakeManager pm, PerformanceLines style)
         {
             var container = new LinesContainer();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using PMAdapterInterface.commands;
 using PMAdapterInterface.portfolio;
 using Xunit;
@@ -84,6 +85,34 @@ namespace PortfolioCommon.Tests
             Assert.Equal(new[] { 2 }, removed);
             Assert.Equal(new[] { 1, 1, 1 }, runs.Select(r => r.Disposed));
             Assert.Equal(0, m_pm.ATRT.Count + m_pm.ATRT.BarPerformance.Count);
+        }
+
+        class SlowRun : Run
+        {
+            public Action During = () => { };
+            public SlowRun(IPortfolioStrategy strat) : base(strat, 0, "AAPL") { }
+            public override bool Update() { During(); return base.Update(); }
+        }
+
+        [Fact]
+        public void RunAddedFromAnotherThreadWaitsForTheQueuedUpdate()
+        {
+            var entered = new ManualResetEventSlim();
+            var added = new ManualResetEventSlim();
+            var slow = new SlowRun(new FakeStrategy("S1")) { During = () => { entered.Set(); added.Wait(500); } };
+            m_pm.ATRTImpl.AddRTStrategy(slow);
+            var host = new Thread(() =>
+            {
+                entered.Wait();
+                m_pm.ATRTImpl.AddRTStrategy(new Run(new FakeStrategy("S2"), 0, "IBM"));
+                added.Set();
+            });
+            host.Start();
+
+            m_pm.ATRTImpl.UpdateImpl();
+
+            host.Join();
+            Assert.Equal(new[] { "S1", "S2" }, m_pm.ATRT.Select(g => g.Name));
         }
 
         // 10. Calculation error and AT switch

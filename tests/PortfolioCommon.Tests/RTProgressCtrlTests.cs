@@ -124,6 +124,27 @@ namespace PortfolioCommon.Tests
                 Assert.Equal(137, GridOf(rt).Columns.GetWidth(0));
                 Assert.NotEqual(137, GridOf(at).Columns.GetWidth(0));
             }
+            var saved = RegistryUtils.LoadParam("RTColsSettings", (ColSettings)null).Cols;
+            Assert.Equal(new[] { false, true }, new[] { saved[0].IsFixed, saved[saved.Count - 1].IsFixed });
+        }
+
+        [Fact]
+        public void WidthsAreKeptWhenNoneAreStoredAtShowAndDisposeStopsTheRedraw()
+        {
+            using (var form = new Form())
+            {
+                var ctrl = new RTProgressCtrl(Mode.RT, m_pm) { Dock = DockStyle.Fill };
+                form.Controls.Add(ctrl);   // hidden there: its widths are saved
+                Registry.CurrentUser.DeleteSubKeyTree(RegistryUtils.RegistryPath, false);
+                form.Show();
+                form.Width += 40;
+                ctrl.Visible = false;
+                Assert.NotNull(RegistryUtils.LoadParam("RTColsSettings", (ColSettings)null));
+
+                var timer = (Timer)typeof(RTProgressCtrl).GetField("m_redraw_timer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ctrl);
+                ctrl.Dispose();
+                Assert.False(timer.Enabled);
+            }
         }
 
         [Fact]

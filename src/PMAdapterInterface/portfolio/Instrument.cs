@@ -469,7 +469,8 @@ namespace PMAdapterInterface.portfolio
         }
         
         /// <summary>
-        /// Returns null when fewer than 15 fields are found. A non-numeric value in a numeric
+        /// Returns null when the row ends before the category column (16 fields, 15 when a leading
+        /// part was cut off). A non-numeric value in a numeric
         /// column makes Int32.Parse or uint.Parse throw. Optional trailing columns are read only
         /// when present.
         /// </summary>
@@ -494,7 +495,7 @@ namespace PMAdapterInterface.portfolio
             Instrument _instrument = new Instrument();
             string[] fields = row.Split(separator, StringSplitOptions.None);
 
-            if (fields.Length < 15)
+            if (fields.Length <= (int)ScannerFld.lCategory - _quote_compensator)
             {
                 return null;
             }

@@ -20,22 +20,25 @@ namespace PMAdapterInterface.portfolio {
         /// that is not adjacent creates another group.
         /// </summary>
         public void AddRTStrategy(IStrategyAT _strat) {
-            var perfstatic = _strat.PortfolioStrategy;
-            if(Count == 0){
-                Add(new PortfolioStrategyAT(perfstatic, _strat));
-                return;
+            lock (m_items) {
+                var perfstatic = _strat.PortfolioStrategy;
+                if(Count == 0){
+                    Add(new PortfolioStrategyAT(perfstatic, _strat));
+                    return;
+                }
+                // Safe because every item added here is a PortfolioStrategyAT.
+                var last = ((PortfolioStrategyAT) Enumerable.Last(this));
+                var istatic = last.StaticStrategy;
+                if (!ReferenceEquals(istatic, perfstatic))
+                    Add(new PortfolioStrategyAT(perfstatic, _strat));
+                else
+                    last.Add(_strat);
             }
-            // Safe because every item added here is a PortfolioStrategyAT.
-            var last = ((PortfolioStrategyAT) Enumerable.Last(this));
-            var istatic = last.StaticStrategy;
-            if (!ReferenceEquals(istatic, perfstatic))
-                Add(new PortfolioStrategyAT(perfstatic, _strat));
-            else
-                last.Add(_strat);
         }
 
         public new void Clear(){
-            base.Clear();
+            lock (m_items)
+                base.Clear();
             m_BarPerformance.Clear();
         }
 
@@ -44,9 +47,11 @@ namespace PMAdapterInterface.portfolio {
             m_events.DoAsync(UpdateImpl);
         }
         public void UpdateImpl(){
-            foreach (var item in this) {
-                item.Update();
-            }
+            // Runs on the queue's thread; the groups may be added to or cleared from another.
+            lock (m_items)
+                foreach (var item in this) {
+                    item.Update();
+                }
         }       
         private volatile bool disposed;
         public void Dispose() {

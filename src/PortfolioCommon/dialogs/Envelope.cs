@@ -40,7 +40,7 @@ namespace PortfolioCommon.dialogs
             int Version = info.GetInt32("Version");
             _width = info.GetInt32("Width");
             _pcnt = info.GetDouble("Pcnt");
-            info.GetBoolean("IsFixed");
+            _isFixed = info.GetBoolean("IsFixed");
         }
         public ColWidth()
         {

@@ -645,13 +645,13 @@ namespace PortfolioCommon.dialogs
 		}
 
 		/// <summary>
-		/// Widths are saved when the control is hidden and reloaded when it is shown. The reloaded
-		/// list is applied on the next grid resize or UpdateGridUI.
+		/// Widths are saved when the control is hidden and reloaded, where any are stored, when it
+		/// is shown. The reloaded list is applied on the next grid resize or UpdateGridUI.
 		/// </summary>
 		private void OnVisibleChanged (object sender, EventArgs e)
 		{
 			if (this.Visible)
-				m_col_widths = LoadColWidths ();
+				m_col_widths = LoadColWidths () ?? m_col_widths;
 			else
 				SaveColWidths ();
 		}
@@ -731,8 +731,8 @@ namespace PortfolioCommon.dialogs
 			// The two messages go through OnNotifyMessage after the grid is filled and sized,
 			// paint first, then one carrying the grid's current width and height. Moving this
 			// earlier would process them before any rows or widths exist.
-			var size_message = Message.Create (GridControl.Handle, 0x0005, new IntPtr (GridControl.Width),
-			                                   new IntPtr (GridControl.Height));
+			var size_message = Message.Create (GridControl.Handle, 0x0005, new IntPtr (0),
+			                                   new IntPtr (GridControl.Width | (GridControl.Height << 16)));
 			var paint_message = Message.Create (GridControl.Handle, 0x000F, new IntPtr (0), new IntPtr (0));
 
 			OnNotifyMessage (paint_message);
@@ -768,6 +768,7 @@ namespace PortfolioCommon.dialogs
 		{
 			// The settings outlive the control: a disposed control must not be asked to update.
 			GridSettings.PropertyChanged -= OnGridSettingsChanged;
+			m_redraw_timer.Dispose ();
 			if (disposing && (components != null))
 			{
 				components.Dispose ();

@@ -95,13 +95,14 @@ namespace PortfolioCommon.dialogs
 
         /// <summary>
         /// Appends the extension when one is set, the selected filter is the configured one and the
-        /// name does not already end with it, e.g. "report" becomes "report" plus the extension.
+        /// name does not already end with it in any letter case, e.g. "report" becomes "report" plus
+        /// the extension.
         /// </summary>
         private String AutoAddExtension(String FileName)
         {
             if (m_def_extension != null
                 && m_def_filter_index == m_save_file_dialog.FilterIndex
-                && Path.GetExtension(FileName) != m_def_extension )
+                && !String.Equals(Path.GetExtension(FileName), m_def_extension, StringComparison.OrdinalIgnoreCase) )
             {   return FileName + m_def_extension;
             }
             else

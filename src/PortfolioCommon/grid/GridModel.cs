@@ -112,7 +112,7 @@ namespace PortfolioCommon.grid
 		private static Instrument[,] extract_cells(int strategy_id, IPortfolioManager _pm)
 		{
 			ISymbolsGrid grid = _pm.Strategies[strategy_id].Grid;
-			Instrument[,] not_found = new Instrument[grid.RowCount - 1, grid.ColumnCount];
+			Instrument[,] not_found = new Instrument[grid.RowCount, grid.ColumnCount];
 			int rows = not_found.GetLength(0);
 			int columns = not_found.GetLength(1);
 			for (int i = 0; i < rows; ++i)
@@ -183,9 +183,11 @@ namespace PortfolioCommon.grid
 		private static void apply_range(ISymbolsGrid _grid, GridRange _range, Instrument _symbol)
 		{
 			ISymbolsGridSymbols symbols = _grid.Symbols;
-			for (int row = _range.From.Row; row <= _range.To.Row; ++row)
+			int row_to = _range.To.RowIsEnd ? _grid.RowCount - 1 : _range.To.Row;
+			int col_to = _range.To.ColumnIsEnd ? _grid.ColumnCount - 1 : _range.To.Column;
+			for (int row = _range.From.Row; row <= row_to; ++row)
 			{
-				for (int col = _range.From.Column; col <= _range.To.Column; ++col)
+				for (int col = _range.From.Column; col <= col_to; ++col)
 				{
 					symbols[row, col] = _symbol;
 				}

@@ -106,6 +106,15 @@ namespace PortfolioCommon.dialogs.controls
             DrawMode = DrawMode.OwnerDrawFixed;
             this.DrawItem += new DrawItemEventHandler(OnDrawItem);
             this.SelectedIndexChanged += new EventHandler(OnSelectedIndexChanged);
+            this.DropDown += new EventHandler(OnDropDown);
+        }
+        /// <summary>
+        /// Opening the list clears the selection, so picking the entry that was picked last is a
+        /// change too and flips it back.
+        /// </summary>
+        void OnDropDown(object sender, EventArgs e)
+        {
+            SelectedIndex = -1;
         }
         /// <summary>
         /// This subroutine deals with the user clicking on a checkbox, which will force a redraw

@@ -547,8 +547,8 @@ namespace PortfolioCommon.dialogs.controls
             if (myPane.XAxis.Scale.Min < 1) myPane.XAxis.Scale.Min = 1;
             myPane.XAxis.Scale.Max = myPane.XAxis.Scale.MaxLimit;
             myPane.XAxis.Scale.IsLimitEnabled = true;
-            myPane.XAxis.Scale.MaxAuto = true;
-            myPane.XAxis.Scale.MinAuto = true;
+            myPane.XAxis.Scale.MaxAuto = false;
+            myPane.XAxis.Scale.MinAuto = false;
             myPane.AxisChange();
         }
 

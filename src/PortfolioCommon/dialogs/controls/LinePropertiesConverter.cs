@@ -157,7 +157,8 @@ namespace PortfolioCommon.dialogs.controls
 			}
 			char sep = culture.TextInfo.ListSeparator[0];
 			string[] tokens = s.Split(sep);
-			if (tokens.Length != 4)
+			// A colour without a name is written as its components, with the same separator.
+			if (tokens.Length < 4)
 			{
 				throw new ArgumentException("TextParseFailedFormat LineProper");
 			}
@@ -166,9 +167,9 @@ namespace PortfolioCommon.dialogs.controls
 			TypeConverter sizeConverter = TypeDescriptor.GetConverter(typeof (int));
 
 			bool visible = tokens[0] == "Visible";
-			System.Drawing.Color color = (System.Drawing.Color) colConverter.ConvertFromString(context, culture, tokens[1]);
-			LineProperties.LineStyle style = (LineProperties.LineStyle) styleConverter.ConvertFromString(context, culture, tokens[2]);
-			int width = (int)sizeConverter.ConvertFromString(context, culture, tokens[3]);
+			System.Drawing.Color color = (System.Drawing.Color) colConverter.ConvertFromString(context, culture, String.Join(sep.ToString(), tokens, 1, tokens.Length - 3));
+			LineProperties.LineStyle style = (LineProperties.LineStyle) styleConverter.ConvertFromString(context, culture, tokens[tokens.Length - 2]);
+			int width = (int)sizeConverter.ConvertFromString(context, culture, tokens[tokens.Length - 1]);
 
 			return new LineProperties(color, visible, style, width);
 		}

@@ -207,9 +207,9 @@ namespace PortfolioCommon.dialogs.controls
             if (_idx_end < 0)
             {
                 // No point after to_time, so the window runs to the end.
-                _idx_end = m_time_line.Count - 1;
+                _idx_end = m_time_line.Count;
             }
-            count = _idx_end - _idx + 1;
+            count = _idx_end - _idx;
             if (count > 0)
             {
                 from = _idx;
@@ -258,7 +258,7 @@ namespace PortfolioCommon.dialogs.controls
         private double initial_capital;
         private IPortfolioBarPerformance performance;
         private PerformanceLines line_styles;
-        private List<double> m_time_line;
+        private List<double> m_time_line = new List<double>();
         private bool is_all_visible = true;
         private int from;
         private int count;
