@@ -41,16 +41,22 @@ namespace PortfolioCommon.Tests
                 .Invoke(zg, new object[] { new MouseEventArgs(MouseButtons.Left, 2, x, y, delta) });
         }
 
+        static GraphPanel Started(Form form, FakeManager pm)
+        {
+            var panel = new GraphPanel { Dock = DockStyle.Fill };
+            form.Controls.Add(panel);
+            form.Show();
+            panel.StartRT(pm, new PerformanceLines(), "$");
+            return panel;
+        }
+
         [Fact]
         public void StartRTDrawsSumsFitsYAndTimerAddsNewBars()
         {
             var pm = Manager(10000, new[] { 0, 10, 500.0 }, new[] { 100, -20, 400.0 }, new[] { 50, 40, 600.0 }, new[] { 300, 0, 300.0 });
             using (var form = new Form { Width = 600, Height = 400 })
             {
-                var panel = new GraphPanel { Dock = DockStyle.Fill };
-                form.Controls.Add(panel);
-                form.Show();
-                panel.StartRT(pm, new PerformanceLines(), "$");
+                var panel = Started(form, pm);
                 var pane = Pane(panel);
 
                 Assert.Equal(new[] { 10000.0, 10000, 10000, 10000 }, Enumerable.Range(0, 4).Select(i => Curve(pane, PV.InitialCapital)[i].Y));
@@ -87,10 +93,7 @@ namespace PortfolioCommon.Tests
             var pm = Manager(10000, Enumerable.Range(0, 40).Select(i => new[] { 100.0 * i, 0, 0 }).ToArray());
             using (var form = new Form { Width = 600, Height = 400 })
             {
-                var panel = new GraphPanel { Dock = DockStyle.Fill };
-                form.Controls.Add(panel);
-                form.Show();
-                panel.StartRT(pm, new PerformanceLines(), "$");
+                var panel = Started(form, pm);
                 Pump.Messages();
                 var x = Pane(panel).XAxis.Scale;
                 var y = Pane(panel).YAxis.Scale;
@@ -117,10 +120,7 @@ namespace PortfolioCommon.Tests
             var pm = Manager(10000, Enumerable.Range(0, 600).Select(i => new[] { 10.0 * i, 0, 0 }).ToArray());
             using (var form = new Form { Width = 600, Height = 400 })
             {
-                var panel = new GraphPanel { Dock = DockStyle.Fill };
-                form.Controls.Add(panel);
-                form.Show();
-                panel.StartRT(pm, new PerformanceLines(), "$");
+                var panel = Started(form, pm);
                 var x = Pane(panel).XAxis.Scale;
 
                 Assert.Equal(new[] { x.MaxLimit - 500, x.MaxLimit }, new[] { x.Min, x.Max });
