@@ -138,9 +138,9 @@ namespace PortfolioCommon
         m_transport.DoAsync(() => _acceptor.ChangeDMSelection(_selection));
       }
 
-      public EventWindowsQueue(ActiveObject mTransport)
+      public EventWindowsQueue(ActiveObject transport)
       {
-        m_transport = mTransport;
+        m_transport = transport;
       }
     }
   }

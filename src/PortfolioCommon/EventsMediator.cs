@@ -13,7 +13,7 @@ namespace PortfolioCommon
         {
             // Shared list of event IDs that both the calculation execution category and the
             // workspace category react to.
-            EventsID[] tmp = new EventsID[] {EventsID.NoCategory,
+            EventsID[] portfolioEvents = new EventsID[] {EventsID.NoCategory,
                                             EventsID.StrategiesCollectionChange,
                                             EventsID.StrategyChange,
                                             EventsID.StrategyNameChanged,
@@ -22,7 +22,7 @@ namespace PortfolioCommon
             // Each category is created once; Dictionary.Add throws on a duplicate key, so adding
             // the same category twice fails at construction.
             CreateCategory(ChangesCategory.NoCategory, EventsID.NoCategory);
-            CreateCategory(ChangesCategory.CalculationExecutionChange, tmp,EventsID.ModeChanged);
+            CreateCategory(ChangesCategory.CalculationExecutionChange, portfolioEvents,EventsID.ModeChanged);
             // One event ID may feed several categories, e.g. StrategyChange reaches
             // CalculationExecutionChange, CalculationResultsChange and StrategyNameChanged, so a
             // subscriber to more than one of them receives the same change several times.
@@ -36,7 +36,7 @@ namespace PortfolioCommon
             CreateCategory(ChangesCategory.GridErroneousRows, EventsID.GridErroneousRows, EventsID.StartTest, EventsID.StopTest);
             CreateCategory(ChangesCategory.StrategyNameChanged, EventsID.StrategyNameChanged, EventsID.StrategyChange);
             CreateCategory(ChangesCategory.DefaultSymbolInfoChange,EventsID.DefaultSymbolInfoChange);
-            CreateCategory(ChangesCategory.WorkspaceChange, tmp, EventsID.WorkspaceChange);
+            CreateCategory(ChangesCategory.WorkspaceChange, portfolioEvents, EventsID.WorkspaceChange);
             CreateCategory(ChangesCategory.WorkspaceNameChange, EventsID.WorkspaceNameChange);
             CreateCategory(ChangesCategory.ClipBoardContentChange, EventsID.ClipBoardContentChange);
             CreateCategory(ChangesCategory.SignalsCollectionChange, EventsID.SignalsCollectionChange);
@@ -52,10 +52,10 @@ namespace PortfolioCommon
         /// Registers both ID lists on one category, letting a shared list be combined with extra
         /// IDs.
         /// </summary>
-        private void CreateCategory(ChangesCategory _cat, EventsID[] arg1, params EventsID[] arg2)
+        private void CreateCategory(ChangesCategory _cat, EventsID[] ids, params EventsID[] extraIds)
         {
-            ConcreteCategory cat = new ConcreteCategory(this, arg1);
-            cat.Register(this, arg2);
+            ConcreteCategory cat = new ConcreteCategory(this, ids);
+            cat.Register(this, extraIds);
             categories.Add(_cat, cat);
         }
 

@@ -597,10 +597,10 @@ namespace PortfolioCommon
 		/// </summary>
 		private bool m_is_dirty = true;
 
-		public Row(IEnumerable<RTProgress.ePerformanceDataType> cols, IStrategyAT perData,
+		public Row(IEnumerable<RTProgress.ePerformanceDataType> cols, IStrategyAT strategyAT,
 							 IPortfolioProperties _props, GridSettingsRegistry gridSettings)
 		{
-			m_strategy_at = perData;
+			m_strategy_at = strategyAT;
 			foreach (RTProgress.ePerformanceDataType t in cols)
 			{
 				cells.Add(t, RTProgress.ValueObj(t, m_strategy_at, _props, gridSettings));

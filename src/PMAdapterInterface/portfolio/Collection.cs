@@ -72,13 +72,13 @@ namespace PMAdapterInterface.portfolio {
             if(m_items.Count == 0)
                 return;
             //NOTE m_items.ToArray() copy all items. In this moment they are existing.
-            var array1 = m_items.ToArray();
+            var removed = m_items.ToArray();
             // The list is emptied before the event, so handlers that enumerate see an empty
             // collection.
             m_items.Clear();
-            _fire(Removed, array1);
+            _fire(Removed, removed);
             // Items are disposed only after all Removed handlers have run.
-            foreach(var item in array1)
+            foreach(var item in removed)
                 item.Dispose();
         }
         #endregion ICollection

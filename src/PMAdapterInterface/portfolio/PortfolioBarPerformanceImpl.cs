@@ -7,9 +7,9 @@ namespace PMAdapterInterface.portfolio
     {
         private readonly IPortfolioBarPerformanceRaw m_raw;
 
-        public PortfolioBarPerformanceImpl(IPortfolioBarPerformanceRaw mRaw)
+        public PortfolioBarPerformanceImpl(IPortfolioBarPerformanceRaw raw)
         {
-            m_raw = mRaw;
+            m_raw = raw;
         }
         
         /// <summary>

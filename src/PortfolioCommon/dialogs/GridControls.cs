@@ -287,10 +287,10 @@ internal sealed class GridControls : SourceGrid.Grid
 	/// at least minWidth. The third from the end gets whatever client width is left. Example:
 	/// client width 600, others summing 500, so it gets 600 - 500 - 2 = 98.
 	/// </summary>
-	public void AutoResizeColumns(List<ColWidth> mColWidths)
+	public void AutoResizeColumns(List<ColWidth> colWidths)
 	{
 		this.SuspendLayout();
-		int cnt = mColWidths.Count;
+		int cnt = colWidths.Count;
 		int fixedIndex = cnt - 3;
 		int sumWidth = 0;
 		int totalW = ClientRectangle.Width;
@@ -302,7 +302,7 @@ internal sealed class GridControls : SourceGrid.Grid
 		}
 		for (int i = cnt - 1; i >= 0; i--)
 		{
-			var col = mColWidths[i];
+			var col = colWidths[i];
 
 			int w = col.Width;
 
@@ -374,7 +374,7 @@ internal sealed class GridControls : SourceGrid.Grid
 
 		// Each created header adds a handler that is never removed, so the cell stays referenced
 		// by GridSettings and repaints its image and text on every settings change.
-		GridSettings.PropertyChanged += (e, s) =>
+		GridSettings.PropertyChanged += (sender, args) =>
 		{
 			this.PrepareViewHeader(m_strategyHeaderView);
 			res.SetImageAndText(ResourceImagesManager.strategy, str, m_strategyHeaderView.Font);
@@ -412,7 +412,7 @@ internal sealed class GridControls : SourceGrid.Grid
 
 			// The image is fetched again on each settings change, so a new image for the column
 			// type is picked up.
-			this.GridSettings.PropertyChanged += (e, s) =>
+			this.GridSettings.PropertyChanged += (sender, args) =>
 			{
 				this.PrepareViewHeader(m_cellsHeaderView);
 				res.SetImageAndText(t.ImageForColumn(), str, m_cellsHeaderView.Font);

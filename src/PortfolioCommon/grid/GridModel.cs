@@ -112,13 +112,13 @@ namespace PortfolioCommon.grid
 		private static Instrument[,] extract_cells(int strategy_id, IPortfolioManager _pm)
 		{
 			ISymbolsGrid grid = _pm.Strategies[strategy_id].Grid;
-			Instrument[,] not_found = new Instrument[grid.RowCount, grid.ColumnCount];
-			int rows = not_found.GetLength(0);
-			int columns = not_found.GetLength(1);
+			Instrument[,] result = new Instrument[grid.RowCount, grid.ColumnCount];
+			int rows = result.GetLength(0);
+			int columns = result.GetLength(1);
 			for (int i = 0; i < rows; ++i)
 				for (int j = 0; j < columns; ++j)
-					not_found[i, j] = grid.Symbols[i, j];
-			return not_found;
+					result[i, j] = grid.Symbols[i, j];
+			return result;
 		}
 
 		public GridModel(string[] scanner_rows)

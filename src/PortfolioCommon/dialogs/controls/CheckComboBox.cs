@@ -71,28 +71,28 @@ namespace PortfolioCommon.dialogs.controls
             // delegate between the read and the write, so concurrent subscriptions are never lost.
             add
             {
-                EventHandler handler2;
-                EventHandler checkStateChangedEvent = this.CheckStateChangedEvent;
+                EventHandler original;
+                EventHandler current = this.CheckStateChangedEvent;
                 do
                 {
-                    handler2 = checkStateChangedEvent;
-                    EventHandler handler3 = (EventHandler)Delegate.Combine(handler2, value);
-                    checkStateChangedEvent = System.Threading.Interlocked.CompareExchange(ref this.CheckStateChangedEvent, handler3, handler2);
+                    original = current;
+                    EventHandler updated = (EventHandler)Delegate.Combine(original, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.CheckStateChangedEvent, updated, original);
                 }
-                while (checkStateChangedEvent != handler2);
+                while (current != original);
             }
             // Same retry loop as add, so a concurrent add or remove cannot be overwritten.
             remove
             {
-                EventHandler handler2;
-                EventHandler checkStateChangedEvent = this.CheckStateChangedEvent;
+                EventHandler original;
+                EventHandler current = this.CheckStateChangedEvent;
                 do
                 {
-                    handler2 = checkStateChangedEvent;
-                    EventHandler handler3 = (EventHandler)Delegate.Remove(handler2, value);
-                    checkStateChangedEvent = System.Threading.Interlocked.CompareExchange(ref this.CheckStateChangedEvent, handler3, handler2);
+                    original = current;
+                    EventHandler updated = (EventHandler)Delegate.Remove(original, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.CheckStateChangedEvent, updated, original);
                 }
-                while (checkStateChangedEvent != handler2);
+                while (current != original);
             }
         }
 
