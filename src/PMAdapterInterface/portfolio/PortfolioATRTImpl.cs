@@ -27,7 +27,7 @@ namespace PMAdapterInterface.portfolio {
                     return;
                 }
                 // Safe because every item added here is a PortfolioStrategyAT.
-                var last = ((PortfolioStrategyAT) Enumerable.Last(this));
+                var last = (PortfolioStrategyAT)this.Last();
                 var istatic = last.StaticStrategy;
                 if (!ReferenceEquals(istatic, perfstatic))
                     Add(new PortfolioStrategyAT(perfstatic, _strat));

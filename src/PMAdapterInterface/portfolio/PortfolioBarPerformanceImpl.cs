@@ -30,7 +30,7 @@ namespace PMAdapterInterface.portfolio
             int count = to_bar - from_bar + 1;
             // Only a negative count skips the load; a count of 0 still calls Get.
             if (count < 0) return from_bar;
-            var brs = m_raw.Get(from_bar, to_bar - from_bar + 1);
+            var brs = m_raw.Get(from_bar, count);
             m_impl.AddRange(brs);
             return from_bar;
         }

@@ -274,9 +274,6 @@ namespace PortfolioCommon.grid
 			int firstID = -1;
 			for( int i = 0; i < m_ranges.Count; i++ ) {
 				GridRangeOwned range = m_ranges[i];
-				IPortfolioStrategy strategy = m_strategies[range.ID];
-
-				ISymbolsGrid _SymbolsGrid = strategy.Grid;
 
 				GridRange grange = range.Range;
 

@@ -224,7 +224,7 @@ namespace PortfolioCommon.dialogs.controls
                         // delta is the total offset from the press point. Only the step since the
                         // last move is passed on, so each call zooms by the increment. A press at
                         // X = 100, then moves to 110 and 115, gives steps of 10 and 5.
-                        var delta = (int)(e.X - m_mouse_pos.X) / 1;
+                        var delta = (int)(e.X - m_mouse_pos.X);
                         if (delta != 0)
                         {
                             var new_e = new MouseEventArgs(MouseButtons.None, 0, (int)m_mouse_pos.X, (int)m_mouse_pos.Y, delta - old_delta);
@@ -237,7 +237,7 @@ namespace PortfolioCommon.dialogs.controls
                     {
                         // Y grows downward on screen, so the subtraction is reversed to make an
                         // upward drag positive.
-                        var delta = (int)(m_mouse_pos.Y - e.Y) / 1;
+                        var delta = (int)(m_mouse_pos.Y - e.Y);
                         if (delta != 0)
                         {
                             zg1.SuspendLayout();
